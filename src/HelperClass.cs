@@ -48,18 +48,7 @@ namespace AccountingInstallCompanies
         {
             try
             {
-                // DTDs are rejected and no external resolver is set, so the settings file cannot
-                // pull in outside entities while it loads.
-                XmlReaderSettings settings = new XmlReaderSettings
-                {
-                    DtdProcessing = DtdProcessing.Prohibit,
-                    XmlResolver = null
-                };
-                XElement xml;
-                using (XmlReader reader = XmlReader.Create(XmlFile, settings))
-                {
-                    xml = XDocument.Load(reader).Element(root);
-                }
+                XElement xml = LoadXml(XmlFile).Element(root);
                 return new PastelRegInfo
                 {
                     BaseNumber = xml.Element("BaseNumber").Value,
@@ -77,8 +66,25 @@ namespace AccountingInstallCompanies
                 return null;
             }           
         }
-        
-        
+
+        /// <summary>
+        /// Loads an XML file of this library: its settings or its company list.
+        /// </summary>
+        internal static XDocument LoadXml(string XmlFile)
+        {
+            // DTDs are rejected and no external resolver is set, so the file cannot
+            // pull in outside entities while it loads.
+            XmlReaderSettings settings = new XmlReaderSettings
+            {
+                DtdProcessing = DtdProcessing.Prohibit,
+                XmlResolver = null
+            };
+            using (XmlReader reader = XmlReader.Create(XmlFile, settings))
+            {
+                return XDocument.Load(reader);
+            }
+        }
+
         /// <summary>
         /// Registers version 19 and then writes the registry entries. All exceptions are swallowed,
         /// so the caller gets no signal that a step failed.
