@@ -16,9 +16,9 @@ namespace AccountingInstallCompanies
         /// </summary>
         public int ShowSelectCompany(string xmlFile)
         {
-            CompaniesForm selCompany = new CompaniesForm(xmlFile);
-
-            DialogResult dlgResult = selCompany.ShowDialog();
+            DialogResult dlgResult;
+            using (CompaniesForm selCompany = new CompaniesForm(xmlFile))
+                dlgResult = selCompany.ShowDialog();
             if(dlgResult == DialogResult.OK)
                 return 0;
             else
@@ -31,11 +31,13 @@ namespace AccountingInstallCompanies
         /// </summary>
         public int ShowCopyFiles(string xmlFile)
         {
-            CopyForm copyForm = new CopyForm(xmlFile);
-            if (copyForm.ShowDialog() == DialogResult.OK)
-                return 0;
-            else
-                return -1;
+            using (CopyForm copyForm = new CopyForm(xmlFile))
+            {
+                if (copyForm.ShowDialog() == DialogResult.OK)
+                    return 0;
+                else
+                    return -1;
+            }
 
         }
 
@@ -203,11 +205,12 @@ namespace AccountingInstallCompanies
         {
             try
             {
-                var searcher = new System.Management.ManagementObjectSearcher("root\\CIMV2",
-                "SELECT * FROM Win32_MappedLogicalDisk");
-
-                foreach (System.Management.ManagementObject queryObj in searcher.Get())
+                using (var searcher = new System.Management.ManagementObjectSearcher("root\\CIMV2",
+                "SELECT * FROM Win32_MappedLogicalDisk"))
+                using (var disks = searcher.Get())
+                foreach (System.Management.ManagementObject queryObj in disks)
                 {
+                    using (queryObj)
                     if (queryObj["DeviceID"].ToString().StartsWith(localPath))
                     {
                         return queryObj["ProviderName"].ToString();
