@@ -158,18 +158,18 @@ namespace AccountingInstallCompanies
                 tempString = regInfo.BaseNumber;
                 string BaseNumber = helper.PEnCode(ref tempString);
 
-                Microsoft.Win32.RegistryKey taskRegistry =
+                Microsoft.Win32.RegistryKey productKey =
                 Microsoft.Win32.Registry.LocalMachine.CreateSubKey(string.Format(@"SOFTWARE\Softline\{0}",
                     PastelKey));
 
-                if (taskRegistry != null)
+                if (productKey != null)
                 {
-                    taskRegistry.SetValue("60Day", "False");
-                    taskRegistry.SetValue("90Day", "False");
-                    taskRegistry.SetValue("BaseNumber", BaseNumber);
-                    taskRegistry.SetValue("Company", RegisteredName);
-                    taskRegistry.SetValue("DefaultServer", regInfo.ServerName);
-                    taskRegistry.Close();
+                    productKey.SetValue("60Day", "False");
+                    productKey.SetValue("90Day", "False");
+                    productKey.SetValue("BaseNumber", BaseNumber);
+                    productKey.SetValue("Company", RegisteredName);
+                    productKey.SetValue("DefaultServer", regInfo.ServerName);
+                    productKey.Close();
 
                     // A drive-based path such as "G:\Data" has its "G:" prefix replaced by the
                     // mapped share's provider path. A path already starting with two backslashes
@@ -183,12 +183,12 @@ namespace AccountingInstallCompanies
 
                     // The server subkey sits under the product key, so it is created after that
                     // key has been written and closed.
-                    Microsoft.Win32.RegistryKey taskRegistry2 =
+                    Microsoft.Win32.RegistryKey serverKey =
                         Microsoft.Win32.Registry.LocalMachine.CreateSubKey(string.Format(@"SOFTWARE\Softline\{0}\{1}", 
                         PastelKey, regInfo.ServerName));
-                    taskRegistry2.SetValue("SERVER", regInfo.ServerName);
-                    taskRegistry2.SetValue("UNC", regInfo.RegistrationPath);
-                    taskRegistry2.Close();
+                    serverKey.SetValue("SERVER", regInfo.ServerName);
+                    serverKey.SetValue("UNC", regInfo.RegistrationPath);
+                    serverKey.Close();
                 }
             }
             catch (Exception)
